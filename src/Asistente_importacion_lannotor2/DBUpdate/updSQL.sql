@@ -1,0 +1,1 @@
+-- Sentencias de actualización de la base de datos QUIOSCO, separadas por punto y coma.
