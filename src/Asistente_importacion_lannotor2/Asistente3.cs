@@ -140,10 +140,9 @@ namespace Asistente_importacion_lannotor2
 			string fullpath = tempPath + "\\BACKUP";
 			ICSharpCode.SharpZipLib.Zip.FastZip miZip = new ICSharpCode.SharpZipLib.Zip.FastZip();
 			miZip.ExtractZip(ruta, tempPath, null);
-			// restaurar reports its own failures and closes the form, but it does not return a
-			// result. importar goes on to clean up and run transformar, and then returns true
-			// either way.
-			restaurar(fullpath);
+			// restaurar reports its own failures and closes the form. importar still cleans up,
+			// and then returns false without running transformar.
+			bool restaurado = restaurar(fullpath);
 			// Cleanup errors are swallowed on purpose. A TEMP folder that still holds other
 			// extracted entries makes Directory.Delete throw, and the import still counts as done.
 			try
@@ -153,6 +152,10 @@ namespace Asistente_importacion_lannotor2
 			}
 			catch (Exception ex)
 			{
+			}
+			if (!restaurado)
+			{
+				return false;
 			}
 			transformar();
 			return true;
@@ -365,72 +368,69 @@ namespace Asistente_importacion_lannotor2
 							bd_driver.queryDatabase(ref text2, ref connection);
 						}
 					}
-					// The ticket and parameter blocks sit inside the Rows.Count > 0 check. If the
-					// invoice table is empty, CABECERA_TICKET_TPV and PARAMETROS GENERALES QUIOSCO
-					// are not upgraded.
-					text2 = " Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='CABECERA_TICKET_TPV' and column_name='QR'";
-					dataTable = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
-					if (dataTable.Rows.Count == 0)
-					{
-						text2 = "alter table [CABECERA_TICKET_TPV] add [idsfve] [int] NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [QR] [nvarchar] (MAX) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [numero_tiket_literal] [nvarchar](50) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [verifactu] [bit] NULL ";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [facturado] [bit] NULL ";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [codigo_factura] [int] NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [impreso] [bit] NULL ";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [anulado] [bit] NULL ";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [CABECERA_TICKET_TPV] add [errores] [bit] NULL ";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "update [CABECERA_TICKET_TPV] set ";
-						text2 += "verifactu='False'";
-						// cast(... as char) without a length is char(30), so the literal is the
-						// ticket number right-padded with spaces to 30 characters.
-						text2 += ",numero_tiket_literal=cast(ticketnum as char)";
-						bd_driver.queryDatabase(ref text2, ref connection);
-					}
-					text2 = " Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='PARAMETROS GENERALES QUIOSCO' and column_name='modo_facturacion_clientes'";
-					dataTable = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
-					if (dataTable.Rows.Count == 0)
-					{
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [codigo_serie_facturacion_tpv] [int] NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [codigo_serie_facturacion_tpv_recti] [int] NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_qr_verifactu] [nvarchar] (200) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_qr_no_verifactu] [nvarchar](200) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_verificar_dni] [nvarchar] (200) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_envio_registros] [nvarchar] (200) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_envio_requerimiento] [nvarchar](200) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [modo_certificado_digital] [int] NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [contrasena_certificado_digital] [nvarchar] (50) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [ruta_certificado_digital] [nvarchar] (MAX) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [numero_serie_certificado_digital] [nvarchar] (50) NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [modo_facturacion_clientes] [int] NULL";
-						bd_driver.queryDatabase(ref text2, ref connection);
-						text2 = "update [PARAMETROS GENERALES QUIOSCO] set ";
-						text2 += "url_qr_verifactu='https://www2.agenciatributaria.gob.es/wlpl/TIKE-CONT/ValidarQR'";
-						text2 += ",url_verificar_dni='https://www1.agenciatributaria.gob.es/wlpl/BURT-JDIT/ws/VNifV2SOAP'";
-						text2 += ",url_envio_registros='https://www1.agenciatributaria.gob.es/wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP'";
-						bd_driver.queryDatabase(ref text2, ref connection);
-					}
+				}
+				text2 = " Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='CABECERA_TICKET_TPV' and column_name='QR'";
+				dataTable = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
+				if (dataTable.Rows.Count == 0)
+				{
+					text2 = "alter table [CABECERA_TICKET_TPV] add [idsfve] [int] NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [QR] [nvarchar] (MAX) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [numero_tiket_literal] [nvarchar](50) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [verifactu] [bit] NULL ";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [facturado] [bit] NULL ";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [codigo_factura] [int] NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [impreso] [bit] NULL ";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [anulado] [bit] NULL ";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [CABECERA_TICKET_TPV] add [errores] [bit] NULL ";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "update [CABECERA_TICKET_TPV] set ";
+					text2 += "verifactu='False'";
+					// cast(... as char) without a length is char(30), so the literal is the
+					// ticket number right-padded with spaces to 30 characters.
+					text2 += ",numero_tiket_literal=cast(ticketnum as char)";
+					bd_driver.queryDatabase(ref text2, ref connection);
+				}
+				text2 = " Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='PARAMETROS GENERALES QUIOSCO' and column_name='modo_facturacion_clientes'";
+				dataTable = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
+				if (dataTable.Rows.Count == 0)
+				{
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [codigo_serie_facturacion_tpv] [int] NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [codigo_serie_facturacion_tpv_recti] [int] NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_qr_verifactu] [nvarchar] (200) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_qr_no_verifactu] [nvarchar](200) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_verificar_dni] [nvarchar] (200) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_envio_registros] [nvarchar] (200) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [url_envio_requerimiento] [nvarchar](200) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [modo_certificado_digital] [int] NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [contrasena_certificado_digital] [nvarchar] (50) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [ruta_certificado_digital] [nvarchar] (MAX) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [numero_serie_certificado_digital] [nvarchar] (50) NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "alter table [PARAMETROS GENERALES QUIOSCO] add [modo_facturacion_clientes] [int] NULL";
+					bd_driver.queryDatabase(ref text2, ref connection);
+					text2 = "update [PARAMETROS GENERALES QUIOSCO] set ";
+					text2 += "url_qr_verifactu='https://www2.agenciatributaria.gob.es/wlpl/TIKE-CONT/ValidarQR'";
+					text2 += ",url_verificar_dni='https://www1.agenciatributaria.gob.es/wlpl/BURT-JDIT/ws/VNifV2SOAP'";
+					text2 += ",url_envio_registros='https://www1.agenciatributaria.gob.es/wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP'";
+					bd_driver.queryDatabase(ref text2, ref connection);
 				}
 				// The while(true) runs exactly once after the script loop. The
 				// statement-by-statement pass ends with continue, and everything after it runs
@@ -497,14 +497,14 @@ namespace Asistente_importacion_lannotor2
 			}
 		}
 
-		private void restaurar(string fullpath)
+		private bool restaurar(string fullpath)
 		{
             if (!File.Exists(fullpath))
             {
 				MessageBox.Show("Error al cargar el fichero de base de datos", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				salida = 0;
 				Close();
-				return;
+				return false;
             }
             SqlCommand sqlCommand = null;
             SqlConnection masterConnection = null;
@@ -526,6 +526,7 @@ namespace Asistente_importacion_lannotor2
                 MessageBox.Show("Error" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				salida = 0;
 				Close();
+				return false;
 			}
 			finally
 			{
@@ -539,6 +540,7 @@ namespace Asistente_importacion_lannotor2
 				}
                 ConnBDManager.Instance().setOnline();
 			}
+			return true;
 		}
 
 		public string SqlDash(string st)
