@@ -1,6 +1,6 @@
-// Sustituto del control de servicios de Windows (el ServiceController de Mono lanza NotImplementedException).
-// Solo conoce el servicio MSSQL$LANNOTOR2: está en marcha mientras el sustituto de SQL Server contesta,
-// y Start arranca ese sustituto en este proceso.
+// Stand-in for Windows service control (Mono's ServiceController throws NotImplementedException).
+// It knows only the service MSSQL$LANNOTOR2: Running while the SQL Server stand-in answers, and Start
+// starts that stand-in in this process.
 using System;
 using Sustitutos;
 
@@ -28,7 +28,7 @@ namespace System.ServiceProcess
 		}
 
 		/// <summary>
-		/// Como el de Windows, guarda el estado leído hasta el próximo Refresh.
+		/// As on Windows, the status read is kept until the next Refresh.
 		/// </summary>
 		public ServiceControllerStatus Status
 		{

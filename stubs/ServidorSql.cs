@@ -1,9 +1,9 @@
-// Sustituto de la instancia LANNOTOR2 de SQL Server, que estas máquinas no tienen.
-// Contesta al SQL Browser (UDP 127.0.0.1:1434) y habla TDS 7.4 en loopback con el SqlClient de Mono;
-// acepta el inicio de sesión de Windows (NTLM dentro de SPNEGO) sin comprobarlo. Cada base de datos
-// (MASTER, QUIOSCO) es un fichero SQLite en la carpeta Datos, y la copia de seguridad que RESTORE lee
-// es también un fichero SQLite. Hace el trabajo del servidor para lo que el asistente envía: RESTORE,
-// ALTER DATABASE ... OFFLINE|ONLINE, INFORMATION_SCHEMA.COLUMNS, (MAX) tras un tipo y + uniendo textos.
+// Stand-in for the SQL Server instance LANNOTOR2, which these machines lack.
+// It answers the SQL Browser (UDP 127.0.0.1:1434) and speaks TDS 7.4 on loopback to Mono's SqlClient,
+// accepting the Windows sign-in (NTLM inside SPNEGO) unchecked. Each database (MASTER, QUIOSCO) is an
+// SQLite file in the folder Datos, and the backup that RESTORE reads is an SQLite file too. It does the
+// server's own work for what the wizard sends: RESTORE, ALTER DATABASE ... OFFLINE|ONLINE,
+// INFORMATION_SCHEMA.COLUMNS, (MAX) after a type and + joining strings.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,7 +31,7 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// True cuando alguien contesta en 127.0.0.1:1434 por la instancia LANNOTOR2.
+		/// True when something answers for the instance LANNOTOR2 on 127.0.0.1:1434.
 		/// </summary>
 		public static bool Responde()
 		{
@@ -66,7 +66,7 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// Para el servidor y corta las conexiones abiertas, como un servicio detenido.
+		/// Stops the server and drops its open connections, as a stopped service does.
 		/// </summary>
 		public static void Detener()
 		{
@@ -178,7 +178,7 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// Lee un mensaje entero, que puede venir en varios paquetes; el último lleva el bit 0x01.
+		/// Reads a whole message, which may span several packets; the last one has status 0x01.
 		/// </summary>
 		static byte[] Leer(Stream red, out int tipo)
 		{
@@ -237,16 +237,17 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// El CHALLENGE de NTLM dentro de una respuesta SPNEGO, como token SSPI.
+		/// The NTLM CHALLENGE inside an SPNEGO answer, as an SSPI token.
 		/// </summary>
 		static byte[] Reto()
 		{
 			byte[] nombre = Encoding.Unicode.GetBytes("WORKGROUP");
 			MemoryStream info = new MemoryStream();
-			foreach (KeyValuePair<int, string> par in new Dictionary<int, string> { { 2, "WORKGROUP" }, { 1, "LANNOTOR2" } })
+			// Target info: the domain name (2), then the computer name (1).
+			for (short id = 2; id >= 1; id--)
 			{
-				byte[] valor = Encoding.Unicode.GetBytes(par.Value);
-				Escribir(info, (short)par.Key, (short)valor.Length);
+				byte[] valor = Encoding.Unicode.GetBytes(id == 2 ? "WORKGROUP" : "LANNOTOR2");
+				Escribir(info, id, (short)valor.Length);
 				info.Write(valor, 0, valor.Length);
 			}
 			info.Write(new byte[4], 0, 4);
@@ -272,7 +273,7 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// Escribe cada valor en little-endian con el tamaño de su tipo.
+		/// Writes each value little-endian, in the size of its type.
 		/// </summary>
 		static void Escribir(Stream s, params object[] valores)
 		{
@@ -345,8 +346,8 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// Ejecuta un lote y devuelve sus tokens: por sentencia, sus filas si las tiene y un DONE.
-		/// Un error de cualquier sentencia termina el lote con un ERROR.
+		/// Runs a batch and gives back its tokens: for each statement its rows, if any, and a DONE.
+		/// An error in any statement ends the batch with an ERROR.
 		/// </summary>
 		static byte[] Lote(string bd, string sql)
 		{
@@ -382,8 +383,7 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// El trabajo propio del servidor: RESTORE y ALTER DATABASE. Devuelve null para lo que
-		/// es SQL de la base de datos.
+		/// The server's own work: RESTORE and ALTER DATABASE. Returns null for the database's SQL.
 		/// </summary>
 		static List<Resultado> Servidor(string sql)
 		{
@@ -416,7 +416,7 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// Lo que SQLite no entiende de T-SQL tal como lo escribe el asistente.
+		/// What SQLite does not take of the T-SQL that the wizard writes.
 		/// </summary>
 		static string Traducir(string sql)
 		{
@@ -426,8 +426,8 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// COLMETADATA y las filas. Cada columna toma el tipo de sus valores: bigint si todos son
-		/// enteros, float si son números, y nvarchar(max) si hay algún texto o ningún valor.
+		/// COLMETADATA and the rows. Each column takes the type of its values: bigint when all are
+		/// integers, float when they are numbers, nvarchar(max) when any is text or none has a value.
 		/// </summary>
 		static void Filas(Stream s, Resultado r)
 		{

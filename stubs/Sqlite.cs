@@ -1,5 +1,5 @@
-// Sustituto: acceso a la libsqlite3 de Debian, en la que el sustituto de SQL Server guarda cada base de datos.
-// Solo lo que ServidorSql necesita: abrir un fichero y ejecutar un lote devolviendo, por sentencia, sus filas.
+// Stand-in part: calls into Debian's libsqlite3, where the SQL Server stand-in keeps each database.
+// Only what ServidorSql needs: open a file and run a batch, giving back each statement's rows.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -34,9 +34,8 @@ namespace Sustitutos
 		const int SQLITE_ROW = 100, SQLITE_DONE = 101;
 
 		/// <summary>
-		/// Ejecuta cada sentencia del lote en el fichero. Los valores llegan como long, double,
-		/// string o null, según lo que SQLite guarda en cada uno. Un error lanza una excepción con el
-		/// mensaje de SQLite; los resultados de las sentencias anteriores se pierden con ella.
+		/// Runs each statement of the batch on the file. Values come back as long, double, string
+		/// or null, as SQLite stores each one. An error throws with SQLite's message.
 		/// </summary>
 		public static List<Resultado> Ejecutar(string fichero, string lote)
 		{

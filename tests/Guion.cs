@@ -13,8 +13,8 @@ using Sustitutos;
 namespace Pruebas
 {
 	/// <summary>
-	/// Hace de usuario: un temporizador busca la pantalla abierta del tipo que espera el siguiente
-	/// paso y actúa sobre ella. Anota el texto de cada MessageBox que contesta.
+	/// Plays the user: a timer looks for an open screen of the kind the next step waits for and acts
+	/// on it. The text of each MessageBox it answers is kept.
 	/// </summary>
 	class Guion : IDisposable
 	{
@@ -35,7 +35,7 @@ namespace Pruebas
 				{
 					if (f.Visible && f.GetType().Name == pasos.Peek().Key)
 					{
-						// El paso corre fuera del tic, para que un diálogo que abra siga recibiendo tics.
+						// The step runs outside the tick, so a dialog that it opens still gets ticks.
 						Action<Form> paso = pasos.Dequeue().Value;
 						ocupado = true;
 						f.BeginInvoke((MethodInvoker)delegate
@@ -57,7 +57,7 @@ namespace Pruebas
 		}
 
 		/// <summary>
-		/// Anota la ruta que muestra Asistente2, escribe otra y pulsa el botón.
+		/// Keeps the path that Asistente2 shows, types another (null keeps it) and presses the button.
 		/// </summary>
 		public Guion Ruta(string ruta, string boton)
 		{
@@ -86,6 +86,16 @@ namespace Pruebas
 			return this;
 		}
 
+		/// <summary>
+		/// Starts the wizard as Main does and returns when it ends.
+		/// </summary>
+		public void Programa()
+		{
+			typeof(inicio).Assembly.EntryPoint.Invoke(null, null);
+			// Mono leaves the main form's quit message queued; the next ShowDialog would end at once.
+			Application.DoEvents();
+		}
+
 		public bool Terminado
 		{
 			get { return pasos.Count == 0; }
@@ -103,7 +113,7 @@ namespace Pruebas
 	}
 
 	/// <summary>
-	/// Copias de seguridad de prueba y lo que las pruebas leen de QUIOSCO.
+	/// Test backups, and what the tests read from QUIOSCO.
 	/// </summary>
 	static class Datos
 	{
@@ -116,8 +126,8 @@ namespace Pruebas
 		}
 
 		/// <summary>
-		/// Un zip cuya única entrada es una base SQLite con las tablas de quiosco.sql. Con
-		/// facturas, lleva dos (una con serie y otra sin ella) de un cliente con dos direcciones.
+		/// A zip whose one entry is an SQLite database with the tables of quiosco.sql. With invoices,
+		/// it holds two (one with a series, one without) of a client with two addresses.
 		/// </summary>
 		public static string Zip(bool facturas, string entrada = "BACKUP")
 		{
@@ -165,7 +175,7 @@ namespace Pruebas
 		}
 
 		/// <summary>
-		/// Para el sustituto de SQL Server y olvida las conexiones que tenía el cliente.
+		/// Stops the SQL Server stand-in and drops the client's connections to it.
 		/// </summary>
 		public static void Parar()
 		{
@@ -175,8 +185,8 @@ namespace Pruebas
 		}
 
 		/// <summary>
-		/// Muestra Asistente3 con la ruta dada, pulsa Siguiente y contesta con Aceptar los
-		/// mensajes que se esperan.
+		/// Shows Asistente3 with the given path, presses Siguiente and answers OK to the expected
+		/// messages.
 		/// </summary>
 		public static int Importar(string ruta, out List<string> mensajes, int esperados = 0)
 		{

@@ -29,9 +29,7 @@ namespace Pruebas
 				.Pulsar<Asistente3>("cancelar")
 				.Responder("Yes"))
 			{
-				typeof(inicio).Assembly.EntryPoint.Invoke(null, null);
-				// Mono leaves the main form's quit message queued; the next ShowDialog would end at once.
-				Application.DoEvents();
+				guion.Programa();
 				Assert.True(guion.Terminado);
 				Assert.Equal(new[] { "", zip, zip }, guion.rutas);
 				Assert.Equal(new[] { "Esta seguro que quiere cancelar la importación" }, guion.mensajes);
@@ -66,8 +64,15 @@ namespace Pruebas
 		{
 			Datos.Parar();
 			string zip = Datos.Zip(true);
-			List<string> mensajes;
-			Assert.Equal(1, Datos.Importar(zip, out mensajes));
+			using (Guion guion = new Guion()
+				.Pulsar<Asistente1>("siguiente")
+				.Ruta(zip, "siguiente")
+				.Pulsar<Asistente3>("siguiente")
+				.Pulsar<Asistente4>("siguiente"))
+			{
+				guion.Programa();
+				Assert.True(guion.Terminado);
+			}
 
 			DataTable series = Datos.Leer("select cosfve, identificacion_serie from [SERIE FACTURACION VENTAS] order by idsfve");
 			Assert.Equal(new[] { "A/", "RE-", "TIK-", "RTIK-", "CA-" }, Array.ConvertAll(series.Select(), r => (string)r[1]));
@@ -85,6 +90,7 @@ namespace Pruebas
 			Assert.Equal("False", factura["verifactu"]);
 			AssertTicketsYParametros();
 
+			List<string> mensajes;
 			Assert.Equal(1, Datos.Importar(zip, out mensajes));
 			Assert.Empty(mensajes);
 		}
@@ -105,7 +111,7 @@ namespace Pruebas
 		{
 			List<string> mensajes;
 			Assert.Equal(1, Datos.Importar(Datos.Zip(false), out mensajes));
-			Assert.Equal(0, Datos.Leer("select * from [CABECERA FACTURA CLIENTE]").Rows.Count);
+			Assert.Empty(Datos.Leer("select * from [CABECERA FACTURA CLIENTE]").Rows);
 			AssertTicketsYParametros();
 		}
 
@@ -148,7 +154,7 @@ namespace Pruebas
 			Assert.Equal(new[] { "Error al cargar el fichero de base de datos" }, mensajes);
 			Assert.Equal(0, Datos.Importar(noEsCopia + ".zip", out mensajes, 1));
 			Assert.Contains("RESTORE DATABASE is terminating abnormally.", mensajes[0]);
-			Assert.Equal(0, Datos.Leer(" Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='SERIE FACTURACION VENTAS' and column_name='serie_cada_ano'").Rows.Count);
+			Assert.Empty(Datos.Leer(" Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='SERIE FACTURACION VENTAS' and column_name='serie_cada_ano'").Rows);
 		}
 	}
 
@@ -165,7 +171,7 @@ namespace Pruebas
 
 			string sql = "update NADA set x = 1";
 			Assert.Throws<SqlException>(() => bd.queryDatabase(ref sql, ref conexion));
-			Assert.Equal(0, bd.getDataSetQuery(ref sql, conexion).Tables.Count);
+			Assert.Empty(bd.getDataSetQuery(ref sql, conexion).Tables);
 			using (Guion guion = new Guion().Responder("OK"))
 			{
 				bd.InsertDataBase(ref sql, ref conexion);

@@ -1,4 +1,4 @@
--- Las tablas que transformar lee, tal como están antes de la actualización.
+-- The tables that transformar reads, as they are before the upgrade.
 create table [SERIE FACTURACION VENTAS] (idsfve integer primary key, cosfve nvarchar(10), descri nvarchar(50));
 create table [CABECERA FACTURA CLIENTE] (idcfc integer primary key, num_fact int, idclie int, idsfve int);
 create table CLIENTE (idclie integer primary key, nombre nvarchar(100), nif nchar(15), condpago ntext);

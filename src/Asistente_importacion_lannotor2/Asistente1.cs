@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Asistente_importacion_lannotor2
 {
 	/// <summary>
-	/// Pantalla de bienvenida del asistente.
+	/// The wizard's welcome screen.
 	/// </summary>
 	public class Asistente1 : Form
 	{

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Asistente_importacion_lannotor2
 {
 	/// <summary>
-	/// Elección de la copia de seguridad (.zip) que se va a importar.
+	/// Choosing the backup (.zip) to import.
 	/// </summary>
 	public class Asistente2 : Form
 	{

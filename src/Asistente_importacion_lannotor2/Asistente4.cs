@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Asistente_importacion_lannotor2
 {
 	/// <summary>
-	/// Última pantalla: la importación ha terminado.
+	/// The last screen: the import is done.
 	/// </summary>
 	public class Asistente4 : Form
 	{

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Asistente_importacion_lannotor2
 {
 	/// <summary>
-	/// Aviso que Asistente3 muestra mientras dura la importación.
+	/// The notice Asistente3 shows while the import runs.
 	/// </summary>
 	public class Mensaje : Form
 	{

@@ -6,7 +6,7 @@ namespace Asistente_importacion_lannotor2
 	static class Program
 	{
 		/// <summary>
-		/// inicio aloja el asistente: su Load lo recorre pantalla a pantalla y luego se cierra.
+		/// inicio hosts the wizard: its Load walks through the screens and then closes it.
 		/// </summary>
 		[STAThread]
 		static void Main()
@@ -18,8 +18,8 @@ namespace Asistente_importacion_lannotor2
 			}
 			catch (ObjectDisposedException)
 			{
-				// Mono hace visible el formulario después de Load, y inicio ya se ha cerrado en
-				// Load al terminar el asistente.
+				// Mono makes the form visible after Load, and inicio has already closed itself in
+				// Load when the wizard ended.
 			}
 		}
 	}

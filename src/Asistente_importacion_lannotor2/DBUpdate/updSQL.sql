@@ -1,1 +1,1 @@
--- Sentencias de actualización de la base de datos QUIOSCO, separadas por punto y coma.
+-- Update statements for the QUIOSCO database, each ended by a semicolon.
