@@ -101,8 +101,7 @@ namespace Sustitutos
 			string puerto = ((IPEndPoint)escucha.LocalEndpoint).Port.ToString();
 			byte[] texto = Encoding.ASCII.GetBytes("ServerName;" + Dns.GetHostName() + ";InstanceName;LANNOTOR2;IsClustered;No;Version;15.0.2000.5;tcp;" + puerto + ";;");
 			MemoryStream respuesta = new MemoryStream();
-			respuesta.WriteByte(5);
-			respuesta.Write(BitConverter.GetBytes((ushort)texto.Length), 0, 2);
+			Escribir(respuesta, (byte)5, (short)texto.Length);
 			respuesta.Write(texto, 0, texto.Length);
 			try
 			{
