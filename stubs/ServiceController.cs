@@ -1,6 +1,6 @@
 // Stand-in for Windows service control (Mono's ServiceController throws NotImplementedException).
-// It knows only the service MSSQL$LANNOTOR2: Running while the SQL Server stand-in answers, and Start
-// starts that stand-in in this process.
+// It knows only the service MSSQL$LANNOTOR2, installed unless a test clears Instalado: Running while
+// the SQL Server stand-in answers, and Start starts that stand-in in this process.
 using System;
 using Sustitutos;
 
@@ -22,9 +22,21 @@ namespace System.ServiceProcess
 		private string nombre;
 		private ServiceControllerStatus estado;
 
+		public static bool Instalado = true;
+
 		public ServiceController(string name)
 		{
 			nombre = name;
+		}
+
+		public static ServiceController[] GetServices()
+		{
+			return Instalado ? new[] { new ServiceController("MSSQL$LANNOTOR2") } : new ServiceController[0];
+		}
+
+		public string ServiceName
+		{
+			get { return nombre; }
 		}
 
 		/// <summary>
@@ -54,7 +66,7 @@ namespace System.ServiceProcess
 
 		private void Comprobar()
 		{
-			if (nombre != "MSSQL$LANNOTOR2")
+			if (nombre != "MSSQL$LANNOTOR2" || !Instalado)
 				throw new InvalidOperationException("Service " + nombre + " was not found on computer '.'.");
 		}
 	}

@@ -415,11 +415,13 @@ namespace Sustitutos
 		}
 
 		/// <summary>
-		/// What SQLite does not take of the T-SQL that the wizard writes.
+		/// What SQLite does not take of the T-SQL that the wizard writes, and char without a length,
+		/// which SQL Server pads with spaces to 30 characters.
 		/// </summary>
 		static string Traducir(string sql)
 		{
 			sql = Regex.Replace(sql, @"\(\s*MAX\s*\)", "", RegexOptions.IgnoreCase);
+			sql = Regex.Replace(sql, @"cast\((\w+) as char\)", "printf('%-30s', $1)", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\s*\+\s*(?=')|(?<=')\s*\+\s*", " || ");
 			return Regex.Replace(sql, @"INFORMATION_SCHEMA\.COLUMNS", "(select t.name TABLE_NAME, c.name COLUMN_NAME, c.type DATA_TYPE from sqlite_master t, pragma_table_info(t.name) c where t.type = 'table')", RegexOptions.IgnoreCase);
 		}

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.ServiceProcess;
 using System.Windows.Forms;
 using Asistente_importacion_lannotor2;
 using Sustitutos;
@@ -98,7 +99,7 @@ namespace Pruebas
 		static void AssertTicketsYParametros()
 		{
 			DataRow ticket = Datos.Leer("select * from CABECERA_TICKET_TPV").Rows[0];
-			Assert.Equal("7", ((string)ticket["numero_tiket_literal"]).Trim());
+			Assert.Equal("7", ticket["numero_tiket_literal"]);
 			Assert.Equal("False", ticket["verifactu"]);
 			DataRow parametros = Datos.Leer("select * from [PARAMETROS GENERALES QUIOSCO]").Rows[0];
 			Assert.StartsWith("https://", (string)parametros["url_qr_verifactu"]);
@@ -116,7 +117,7 @@ namespace Pruebas
 		}
 
 		[Fact]
-		public void ConElProgramaAbiertoNoImporta()
+		public void ConElProgramaAbiertoOSinServicioNoImporta()
 		{
 			Datos.Parar();
 			File.Delete(Quiosco);
@@ -134,6 +135,17 @@ namespace Pruebas
 					lannotor.Kill();
 				}
 				Assert.Equal(new[] { "Debe cerrar el programa Lannotor" }, mensajes);
+			}
+			ServiceController.Instalado = false;
+			try
+			{
+				List<string> mensajes;
+				Assert.Equal(0, Datos.Importar(Datos.Zip(true), out mensajes, 1));
+				Assert.Equal(new[] { "El servicio Sql server del Lannotor no está instalado" }, mensajes);
+			}
+			finally
+			{
+				ServiceController.Instalado = true;
 			}
 			Assert.False(File.Exists(Quiosco));
 		}
@@ -154,6 +166,9 @@ namespace Pruebas
 			Assert.Equal(new[] { "Error al cargar el fichero de base de datos" }, mensajes);
 			Assert.Equal(0, Datos.Importar(noEsCopia + ".zip", out mensajes, 1));
 			Assert.Contains("RESTORE DATABASE is terminating abnormally.", mensajes[0]);
+			File.WriteAllText(noEsCopia + ".zip", "texto");
+			Assert.Equal(0, Datos.Importar(noEsCopia + ".zip", out mensajes, 1));
+			Assert.Equal(new[] { "Error al cargar el fichero de base de datos" }, mensajes);
 			Assert.Empty(Datos.Leer(" Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='SERIE FACTURACION VENTAS' and column_name='serie_cada_ano'").Rows);
 		}
 	}

@@ -139,7 +139,15 @@ namespace Asistente_importacion_lannotor2
 			}
 			string fullpath = tempPath + "\\BACKUP";
 			ICSharpCode.SharpZipLib.Zip.FastZip miZip = new ICSharpCode.SharpZipLib.Zip.FastZip();
-			miZip.ExtractZip(ruta, tempPath, null);
+			try
+			{
+				miZip.ExtractZip(ruta, tempPath, null);
+			}
+			catch (Exception)
+			{
+				// A file that is not a zip, or a damaged one, leaves BACKUP missing or incomplete,
+				// and restaurar reports it.
+			}
 			// restaurar reports its own failures and closes the form. importar still cleans up,
 			// and then returns false without running transformar.
 			bool restaurado = restaurar(fullpath);
@@ -393,9 +401,8 @@ namespace Asistente_importacion_lannotor2
 					bd_driver.queryDatabase(ref text2, ref connection);
 					text2 = "update [CABECERA_TICKET_TPV] set ";
 					text2 += "verifactu='False'";
-					// cast(... as char) without a length is char(30), so the literal is the
-					// ticket number right-padded with spaces to 30 characters.
-					text2 += ",numero_tiket_literal=cast(ticketnum as char)";
+					// varchar, unlike char, does not pad the ticket number with spaces.
+					text2 += ",numero_tiket_literal=cast(ticketnum as varchar)";
 					bd_driver.queryDatabase(ref text2, ref connection);
 				}
 				text2 = " Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='PARAMETROS GENERALES QUIOSCO' and column_name='modo_facturacion_clientes'";
@@ -442,10 +449,8 @@ namespace Asistente_importacion_lannotor2
 
 		public bool comprobar_servicio_base_datos(bool sin_mensajes = false)
 		{
-			// The constructor does not check that the service exists, so the null test never
-			// fires. A missing service first throws when Status is read below, and that read
-			// happens outside the try.
-			ServiceController serviceController = new ServiceController("MSSQL$" + InstanceName);
+			// The service is looked up among the installed ones, so a missing service gives null.
+			ServiceController serviceController = Array.Find(ServiceController.GetServices(), s => string.Equals(s.ServiceName, "MSSQL$" + InstanceName, StringComparison.OrdinalIgnoreCase));
 			if (serviceController == null)
 			{
 				if (!sin_mensajes)

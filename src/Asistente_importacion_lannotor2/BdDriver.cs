@@ -82,7 +82,7 @@ namespace Asistente_importacion_lannotor2
 
 		/// <summary>
 		/// Rows are added to the table named tablename in the caller's DataSet. Fill creates that
-		/// table if it does not exist.
+		/// table if it does not exist. Any error is passed on to the caller.
 		/// </summary>
 		public void fillTypedDataSet(string sSql, ref DataSet myDataSet,string tablename, ref SqlConnection myConnection)
 		{
@@ -96,6 +96,7 @@ namespace Asistente_importacion_lannotor2
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 			finally
 			{
