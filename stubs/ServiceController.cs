@@ -22,6 +22,8 @@ namespace System.ServiceProcess
 		private string nombre;
 		private ServiceControllerStatus estado;
 
+		const string Servicio = "MSSQL$LANNOTOR2";
+
 		public static bool Instalado = true;
 
 		public ServiceController(string name)
@@ -31,7 +33,7 @@ namespace System.ServiceProcess
 
 		public static ServiceController[] GetServices()
 		{
-			return Instalado ? new[] { new ServiceController("MSSQL$LANNOTOR2") } : new ServiceController[0];
+			return Instalado ? new[] { new ServiceController(Servicio) } : new ServiceController[0];
 		}
 
 		public string ServiceName
@@ -66,7 +68,7 @@ namespace System.ServiceProcess
 
 		private void Comprobar()
 		{
-			if (nombre != "MSSQL$LANNOTOR2" || !Instalado)
+			if (nombre != Servicio || !Instalado)
 				throw new InvalidOperationException("Service " + nombre + " was not found on computer '.'.");
 		}
 	}
