@@ -175,18 +175,18 @@ namespace Asistente_importacion_lannotor2
 			// The script is split on every ';', so a semicolon inside a string literal or a
 			// procedure body in updSQL.sql splits it into broken pieces. Empty pieces, such as the
 			// one after a trailing ';', are skipped.
-			string[] array = LoadManifestResource("Asistente_importacion_lannotor2.DBUpdate.updSQL.sql").Split(';');
-			int num = array.Length - 1;
+			string[] sentencias = LoadManifestResource("Asistente_importacion_lannotor2.DBUpdate.updSQL.sql").Split(';');
+			int ultimo = sentencias.Length - 1;
 			SqlConnection connection = ConnBDManager.Instance().getConnection();
             int i = 0;
             while (true)
 			{
-				if (i <= num)
+				if (i <= ultimo)
 				{
-					string text = array[i];
-					if (!(text == ""))
+					string sentencia = sentencias[i];
+					if (sentencia != "")
 					{
-						bd_driver.queryDatabase(ref text, ref connection);
+						bd_driver.queryDatabase(ref sentencia, ref connection);
 					}
 					i++;
 					continue;
@@ -228,14 +228,14 @@ namespace Asistente_importacion_lannotor2
 				}
 				text2 = " Select   * From INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='CABECERA FACTURA CLIENTE' and column_name='QR'";
 				dataTable = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
-				// flag is true only when the invoice header columns were added in this run. Only
+				// columnas_anadidas is true only when the invoice header columns were added in this run. Only
 				// then are verifactu and emitida reset to 'False' for every invoice. On a database
 				// already upgraded, just numero_factura_literal is rewritten, so earlier flags
 				// stay as they are.
-				bool flag = false;
+				bool columnas_anadidas = false;
 				if (dataTable.Rows.Count == 0)
 				{
-					flag = true;
+					columnas_anadidas = true;
 					text2 = "alter table [CABECERA FACTURA CLIENTE] add [fecha_operacion] [datetime] NULL ";
 					bd_driver.queryDatabase(ref text2, ref connection);
 					text2 = "alter table [CABECERA FACTURA CLIENTE] add [nif_cliente] [nchar] (15) NULL";
@@ -300,32 +300,32 @@ namespace Asistente_importacion_lannotor2
 				text2 += " FROM [CABECERA FACTURA CLIENTE] LEFT OUTER JOIN ";
 				text2 += " [SERIE FACTURACION VENTAS] ON [CABECERA FACTURA CLIENTE].idsfve = [SERIE FACTURACION VENTAS].idsfve ";
 				dataTable = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
-				string text3 = "";
+				string condpago = "";
 				if (dataTable.Rows.Count > 0)
 				{
-					num = dataTable.Rows.Count - 1;
-					for (i = 0; i <= num; i++)
+					ultimo = dataTable.Rows.Count - 1;
+					for (i = 0; i <= ultimo; i++)
 					{
 						DataRow dataRow = dataTable.Rows[i];
 						// getInt turns a NULL into -1. A NULL idclie then queries client -1, which
 						// finds no row, so that invoice keeps its customer fields as they were.
-						int @int = getInt(dataRow["idclie"]);
-						int int2 = getInt(dataRow["idcfc"]);
-						string str = getStr(dataRow["identificacion_serie"]);
-						int int3 = getInt(dataRow["num_fact"]);
-						if (flag)
+						int idclie = getInt(dataRow["idclie"]);
+						int idcfc = getInt(dataRow["idcfc"]);
+						string serie = getStr(dataRow["identificacion_serie"]);
+						int num_fact = getInt(dataRow["num_fact"]);
+						if (columnas_anadidas)
 						{
 							text2 = "update [CABECERA FACTURA CLIENTE] set ";
 							text2 += "verifactu='False'";
 							text2 += ",emitida='False'";
-							text2 = text2 + ",numero_factura_literal=" + SqlDash(str + int3.ToString());
-							text2 = text2 + " where idcfc=" + int2.ToString();
+							text2 = text2 + ",numero_factura_literal=" + SqlDash(serie + num_fact.ToString());
+							text2 = text2 + " where idcfc=" + idcfc.ToString();
 						}
 						else
 						{
 							text2 = "update [CABECERA FACTURA CLIENTE] set ";
-							text2 = text2 + "numero_factura_literal=" + SqlDash(str + int3.ToString());
-							text2 = text2 + " where idcfc=" + int2.ToString();
+							text2 = text2 + "numero_factura_literal=" + SqlDash(serie + num_fact.ToString());
+							text2 = text2 + " where idcfc=" + idcfc.ToString();
 						}
 						bd_driver.queryDatabase(ref text2, ref connection);
 						text2 = "Select [DIRECCIONES CLIENTE].princi, CLIENTE.nombre, CLIENTE.nif,CLIENTE.condpago, [DIRECCIONES CLIENTE].direcci, [DIRECCIONES CLIENTE].numero, [DIRECCIONES CLIENTE].escale, [CODIGO POSTAL].cocopo, [DIRECCIONES CLIENTE].piso, ";
@@ -337,42 +337,42 @@ namespace Asistente_importacion_lannotor2
 						text2 += " [TIPO VIA] On [DIRECCIONES CLIENTE].idtivi = [TIPO VIA].idtivi";
 						// princi desc puts the principal address first, and only Rows[0] is used.
 						// The RIGHT OUTER JOINs still return a client row when the client has no
-						// address, so the address parts come back as "" and str4 becomes " ".
-						text2 = text2 + " where CLIENTE.idclie=" + @int.ToString() + " order by princi desc";
-						DataTable dataTable2 = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
-						if (dataTable2.Rows.Count > 0)
+						// address, so the address parts come back as "" and direccion becomes " ".
+						text2 = text2 + " where CLIENTE.idclie=" + idclie.ToString() + " order by princi desc";
+						DataTable dataTableCliente = bd_driver.getDataSetQuery(ref text2, connection).Tables[0];
+						if (dataTableCliente.Rows.Count > 0)
 						{
-							DataRow dataRow2 = dataTable2.Rows[0];
-							string str2 = getStr(dataRow2["nif"]);
-							string str3 = getStr(dataRow2["nombre"]);
-							// text3 is declared outside the loop, but it is reassigned before each
+							DataRow dataRowCliente = dataTableCliente.Rows[0];
+							string nif = getStr(dataRowCliente["nif"]);
+							string nombre = getStr(dataRowCliente["nombre"]);
+							// condpago is declared outside the loop, but it is reassigned before each
 							// use. A client with no row never reaches the update that reads it.
-							text3 = getStr(dataRow2["condpago"]);
-							string str4 = getStr(dataRow2["direcci"]) + " " + getStr(dataRow2["numero"]);
-							if (!string.IsNullOrEmpty(getStr(dataRow2["escale"])))
+							condpago = getStr(dataRowCliente["condpago"]);
+							string direccion = getStr(dataRowCliente["direcci"]) + " " + getStr(dataRowCliente["numero"]);
+							if (!string.IsNullOrEmpty(getStr(dataRowCliente["escale"])))
 							{
-								str4 = str4 + " Esc.: " + getStr(dataRow2["escale"]);
+								direccion = direccion + " Esc.: " + getStr(dataRowCliente["escale"]);
 							}
-							if (!string.IsNullOrEmpty(getStr(dataRow2["piso"])))
+							if (!string.IsNullOrEmpty(getStr(dataRowCliente["piso"])))
 							{
-								str4 = str4 + " Piso: " + getStr(dataRow2["piso"]);
+								direccion = direccion + " Piso: " + getStr(dataRowCliente["piso"]);
 							}
-							if (!string.IsNullOrEmpty(getStr(dataRow2["puerta"])))
+							if (!string.IsNullOrEmpty(getStr(dataRowCliente["puerta"])))
 							{
-								str4 = str4 + " Puerta: " + getStr(dataRow2["puerta"]);
+								direccion = direccion + " Puerta: " + getStr(dataRowCliente["puerta"]);
 							}
-							string str5 = getStr(dataRow2["cocopo"]);
-							string str6 = getStr(dataRow2["poblacion"]);
-							string str7 = getStr(dataRow2["provincia"]);
+							string codigo_postal = getStr(dataRowCliente["cocopo"]);
+							string poblacion = getStr(dataRowCliente["poblacion"]);
+							string provincia = getStr(dataRowCliente["provincia"]);
 							text2 = "update [CABECERA FACTURA CLIENTE] set ";
-							text2 = text2 + "nif_cliente=" + SqlDash(str2);
-							text2 = text2 + ",nombre_cliente=" + SqlDash(str3);
-							text2 = text2 + ",direccion_cliente=" + SqlDash(str4);
-							text2 = text2 + ",codigo_postal_cliente=" + SqlDash(str5);
-							text2 = text2 + ",poblacion_cliente=" + SqlDash(str6);
-							text2 = text2 + ",provincia_cliente=" + SqlDash(str7);
-							text2 = text2 + ",condpago=" + SqlDash(text3);
-							text2 = text2 + " where idcfc=" + int2.ToString();
+							text2 = text2 + "nif_cliente=" + SqlDash(nif);
+							text2 = text2 + ",nombre_cliente=" + SqlDash(nombre);
+							text2 = text2 + ",direccion_cliente=" + SqlDash(direccion);
+							text2 = text2 + ",codigo_postal_cliente=" + SqlDash(codigo_postal);
+							text2 = text2 + ",poblacion_cliente=" + SqlDash(poblacion);
+							text2 = text2 + ",provincia_cliente=" + SqlDash(provincia);
+							text2 = text2 + ",condpago=" + SqlDash(condpago);
+							text2 = text2 + " where idcfc=" + idcfc.ToString();
 							bd_driver.queryDatabase(ref text2, ref connection);
 						}
 					}
