@@ -6,7 +6,6 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Data;
 using System.Data.SqlClient;
-using System.Data.OleDb;
 using Microsoft.VisualBasic;
 using System.Windows.Forms;
 using System.Reflection;
@@ -158,7 +157,7 @@ namespace Asistente_importacion_lannotor2
 				File.Delete(fullpath);
 				Directory.Delete(tempPath);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 			}
 			if (!restaurado)
@@ -552,8 +551,7 @@ namespace Asistente_importacion_lannotor2
 		{
 			// Single quotes are doubled so the value can sit inside a T-SQL string literal. For
 			// example, O'Brien becomes 'O''Brien'. A null input throws.
-			string text = st.Replace("'", "''");
-			return "'" + text + "'";
+			return "'" + st.Replace("'", "''") + "'";
 		}
 
 		public string LoadManifestResource(string name)
