@@ -18,30 +18,30 @@ namespace Asistente_importacion_lannotor2
 		public const String ConnStr = "Server=(local)\\LANNOTOR2;Trusted_Connection=yes;Database=QUIOSCO";		
 		
 		private SqlConnection myConnection;
-		private string sConn  = "Server=(local)\\LANNOTOR2;Trusted_Connection=yes;Database=QUIOSCO";
-		private string masterSConn  = "Server=(local)\\LANNOTOR2;Trusted_Connection=yes;Database=MASTER";		
+		private string sConn  = ConnStr;
+		private string masterSConn  = MasterConnStr;		
 	
 
 		private ConnBDManager()
 		{			
 		}
 
-        static public ConnBDManager s;
-		static public bool flag = false;
+        static public ConnBDManager instance;
+		static public bool created = false;
 		/// <summary>
-		/// The first call creates the shared instance. Later calls return it for as long as flag
+		/// The first call creates the shared instance. Later calls return it for as long as created
 		/// stays true.
 		/// </summary>
 		static internal ConnBDManager Instance()
 		{
-			if (!flag)
+			if (!created)
 			{
-				s = new ConnBDManager();
-				flag = true;
-				return s;
+				instance = new ConnBDManager();
+				created = true;
+				return instance;
 			}
 			else
-				return s;
+				return instance;
 		}
 
 		/// <summary>
@@ -96,7 +96,6 @@ namespace Asistente_importacion_lannotor2
 		public bool testConnection()
 		{
 			String myQuery = "SELECT 1";
-			bool lg = false; 
 			try
 			{
 					BdDriver myDataBaseDriver = new BdDriver();					
@@ -106,9 +105,8 @@ namespace Asistente_importacion_lannotor2
 			}
 			catch(Exception)
 			{
-				lg = false;
 			}
-			return lg;
+			return false;
 		}
 		
 		/// <summary>
